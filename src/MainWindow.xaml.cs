@@ -423,7 +423,7 @@ public partial class MainWindow : Window
 
 	private void CheckUpdateVersion()
 	{
-		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet("https://api.vendor.example/live/version", ""));
+		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
 		if (copv != null && copv.data != null)
 		{
 			double v = double.Parse("v1.52".Replace("v", ""));
@@ -439,7 +439,7 @@ public partial class MainWindow : Window
 
 	private void CheckUpdate_OnClick(object sender, RoutedEventArgs e)
 	{
-		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet("https://api.vendor.example/live/version", ""));
+		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
 		if (copv.data != null)
 		{
 			double v = double.Parse("v1.52".Replace("v", ""));
