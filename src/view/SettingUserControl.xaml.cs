@@ -13,6 +13,24 @@ using LiveVideoDownload.model.live.dl.vo;
 
 namespace LiveVideoDownload.view
 {
+    /// <summary>
+    /// 设置页
+    /// </summary>
+    public partial class SettingUserControl : System.Windows.Controls.UserControl
+    {
+        public delegate void CommandFormSettingUserControlHandler(object sender, LiveDownloadNetEventArgs dt);
+        public event CommandFormSettingUserControlHandler CommandFormSettingUserControl;
+
+        public SettingUserControl()
+        {
+            //命令是静态的，先建好模型再加载页面
+            SettingUserControlModel model = new SettingUserControlModel();
+            model.CommandFormSettingUserControl += (sender, dt) => CommandFormSettingUserControl?.Invoke(this, dt);
+            InitializeComponent();
+            DataContext = model;
+        }
+    }
+
     public class SettingUserControlModel : ViewModelBase
     {
         private ApplicationUtil applicationUtil { get; }
@@ -68,6 +86,9 @@ namespace LiveVideoDownload.view
                     Setting.WriteConfig("ks_did_domain", did_domain);
                 }
             }
+            KuaiShouGetDidWindow window = new KuaiShouGetDidWindow(did_domain);
+            window.Closed += KuaiShouGetDidWindow_Closed;
+            window.Show();
         }
 
         private void KuaiShouGetDidWindow_Closed(object sender, EventArgs e)
@@ -165,6 +186,7 @@ namespace LiveVideoDownload.view
         {
             string data = Setting.getConfig("data").ToString();
             Setting.WriteConfig("data", data_path);//当前路径
+            Setting.WriteConfig("ffmpeg", ffmpeg_path);
             //移动之前的数据到当前
             removeData(data, data_path);
             CommandFormSettingUserControl(null, new LiveDownloadNetEventArgs("setting", this, null));
