@@ -9,38 +9,61 @@ using System.Net;
 
 namespace LiveVideoDownload.model.live.dl
 {
-    // 抖音：取 RENDER_DATA
-    public class DyHtmlParse
+    // 取回 data.link，把页面中的直播间 JSON 交给 CommandGetNetData 解析
+    public abstract class HtmlParse
     {
-        private readonly DataItem data;
+        protected readonly DataItem data;
+        private readonly string type;
+
+        protected HtmlParse(DataItem data, string type)
+        {
+            this.data = data;
+            this.type = type;
+        }
+
+        protected abstract string cut(string html);
+
+        protected abstract DataItem getNetData(LiveDownloadNetEventArgs dt);
+
+        public virtual DataItem parse()
+        {
+            string json = cut(HttpRequestHelper.HttpGet(data.link, ""));
+            return json == null ? null : getNetData(new LiveDownloadNetEventArgs("parse", new ksHtmlParseVi(type, json), data));
+        }
+    }
+
+    // 抖音：取 RENDER_DATA
+    public class DyHtmlParse : HtmlParse
+    {
         public delegate DataItem CommandGetNetDouyingDataHandler(object sender, LiveDownloadNetEventArgs dt);
         public event CommandGetNetDouyingDataHandler CommandGetNetData;
 
-        public DyHtmlParse(DataItem data)
+        public DyHtmlParse(DataItem data) : base(data, "dy")
         {
-            this.data = data;
         }
 
-        public DataItem parse()
+        protected override string cut(string html)
         {
-            string json = DyRenderData.cut(HttpRequestHelper.HttpGet(data.link, ""));
-            return json == null ? null : CommandGetNetData?.Invoke(this, new LiveDownloadNetEventArgs("parse", new ksHtmlParseVi("dy", json), data));
+            return DyRenderData.cut(html);
+        }
+
+        protected override DataItem getNetData(LiveDownloadNetEventArgs dt)
+        {
+            return CommandGetNetData?.Invoke(this, dt);
         }
     }
 
     // 快手：带上设置页取得的 did 与 didv，取 window.__INITIAL_STATE__
-    public class KsHtmlParse
+    public class KsHtmlParse : HtmlParse
     {
-        private readonly DataItem data;
         public delegate DataItem CommandGetNetDataHandler(object sender, LiveDownloadNetEventArgs dt);
         public event CommandGetNetDataHandler CommandGetNetData;
 
-        public KsHtmlParse(DataItem data)
+        public KsHtmlParse(DataItem data) : base(data, "ks")
         {
-            this.data = data;
         }
 
-        public DataItem parse()
+        public override DataItem parse()
         {
             string configPath = Path.Combine(Setting.getConfig("data") + "\\local\\", "ks.json");
             if (File.Exists(configPath) && Uri.TryCreate(data.link, UriKind.Absolute, out Uri uri))
@@ -55,46 +78,59 @@ namespace LiveVideoDownload.model.live.dl
                     HttpRequestHelper.cookie.Add(uri, new Cookie("didv", did.didv));
                 }
             }
-            string json = HtmlJson.cut(HttpRequestHelper.HttpGet(data.link, ""), "window.__INITIAL_STATE__=");
-            return json == null ? null : CommandGetNetData?.Invoke(this, new LiveDownloadNetEventArgs("parse", new ksHtmlParseVi("ks", json), data));
+            return base.parse();
+        }
+
+        protected override string cut(string html)
+        {
+            return HtmlJson.cut(html, "window.__INITIAL_STATE__=");
+        }
+
+        protected override DataItem getNetData(LiveDownloadNetEventArgs dt)
+        {
+            return CommandGetNetData?.Invoke(this, dt);
         }
     }
 
     // 虎牙：取 hyPlayerConfig 的 stream
-    public class HyHtmlParse
+    public class HyHtmlParse : HtmlParse
     {
-        private readonly DataItem data;
         public delegate DataItem CommandGetNetHyDataHandler(object sender, LiveDownloadNetEventArgs dt);
         public event CommandGetNetHyDataHandler CommandGetNetData;
 
-        public HyHtmlParse(DataItem data)
+        public HyHtmlParse(DataItem data) : base(data, "hy")
         {
-            this.data = data;
         }
 
-        public DataItem parse()
+        protected override string cut(string html)
         {
-            string json = HtmlJson.cut(HttpRequestHelper.HttpGet(data.link, ""), "stream: ");
-            return json == null ? null : CommandGetNetData?.Invoke(this, new LiveDownloadNetEventArgs("parse", new ksHtmlParseVi("hy", json), data));
+            return HtmlJson.cut(html, "stream: ");
+        }
+
+        protected override DataItem getNetData(LiveDownloadNetEventArgs dt)
+        {
+            return CommandGetNetData?.Invoke(this, dt);
         }
     }
 
     // 花椒：取 var feed
-    public class HjHtmlParse
+    public class HjHtmlParse : HtmlParse
     {
-        private readonly DataItem data;
         public delegate DataItem CommandGetNetHuJiaoDataHandler(object sender, LiveDownloadNetEventArgs dt);
         public event CommandGetNetHuJiaoDataHandler CommandGetNetData;
 
-        public HjHtmlParse(DataItem data)
+        public HjHtmlParse(DataItem data) : base(data, "hj")
         {
-            this.data = data;
         }
 
-        public DataItem parse()
+        protected override string cut(string html)
         {
-            string json = HtmlJson.cut(HttpRequestHelper.HttpGet(data.link, ""), "var feed = ");
-            return json == null ? null : CommandGetNetData?.Invoke(this, new LiveDownloadNetEventArgs("parse", new ksHtmlParseVi("hj", json), data));
+            return HtmlJson.cut(html, "var feed = ");
+        }
+
+        protected override DataItem getNetData(LiveDownloadNetEventArgs dt)
+        {
+            return CommandGetNetData?.Invoke(this, dt);
         }
     }
 
