@@ -16,7 +16,12 @@ namespace LiveVideoDownload.model
             _execute = execute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        // 命令一经建好就一直可用
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
 
         public bool CanExecute(object parameter)
         {

@@ -31,17 +31,23 @@ namespace LiveVideoDownload.view
             CheckProgress.Maximum = Math.Max(items.Count, 1);
             Task.Run(() =>
             {
-                for (int i = 0; i < items.Count; i++)
+                try
                 {
-                    DataItem item = new Video(items[i]) { liveNet = live }.ParseLiveRoom(false);
-                    DataItemUpdateWindowDataChange?.Invoke(this, new DataChangeFormEventArgs(item));
-                    Dispatcher.Invoke(() =>
+                    for (int i = 0; i < items.Count; i++)
                     {
-                        CheckProgress.Value = i + 1;
-                        CheckText.Text = (i + 1) + "/" + items.Count + " " + item.name;
-                    });
+                        DataItem item = new Video(items[i]) { liveNet = live }.ParseLiveRoom(false);
+                        DataItemUpdateWindowDataChange?.Invoke(this, new DataChangeFormEventArgs(item));
+                        Dispatcher.Invoke(() =>
+                        {
+                            CheckProgress.Value = i + 1;
+                            CheckText.Text = (i + 1) + "/" + items.Count + " " + item.name;
+                        });
+                    }
                 }
-                Dispatcher.Invoke(Close);
+                finally
+                {
+                    Dispatcher.Invoke(Close);
+                }
             });
         }
     }

@@ -1,6 +1,7 @@
 using LiveVideoDownload.model;
 using LiveVideoDownload.model.inc;
 using LiveVideoDownload.model.live.dl;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace LiveVideoDownload.view
@@ -19,7 +20,7 @@ namespace LiveVideoDownload.view
             InitializeComponent();
         }
 
-        private void Confirm_Click(object sender, RoutedEventArgs e)
+        private async void Confirm_Click(object sender, RoutedEventArgs e)
         {
             string link = LinkBox.Text.Trim();
             if (link == "")
@@ -28,7 +29,7 @@ namespace LiveVideoDownload.view
                 return;
             }
             MessageText.Text = "正在解析...";
-            DataItem item = new Video(new DataItem { link = link }) { liveNet = live }.ParseLiveRoom(true);
+            DataItem item = await Task.Run(() => new Video(new DataItem { link = link }) { liveNet = live }.ParseLiveRoom(true));
             if (item.id == null)
             {
                 MessageText.Text = "解析失败，请检查链接是否正确";

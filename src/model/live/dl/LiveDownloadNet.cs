@@ -16,6 +16,7 @@ namespace LiveVideoDownload.model.live.dl
     {
         public delegate void CommandFormLiveDownloadNetHandler(object sender, LiveDownloadNetEventArgs dt);
         public event CommandFormLiveDownloadNetHandler CommandFormLiveDownloadNet;
+        private bool connected;
 
         private static string api
         {
@@ -57,10 +58,15 @@ namespace LiveVideoDownload.model.live.dl
             JObject res = answer(HttpRequestHelper.HttpGet(api + "/live/heartbeat", "token=" + Uri.EscapeDataString(token ?? "")));
             if (res == null)
             {
+                connected = false;
                 send("disconnected");
                 return;
             }
-            send("connected");
+            if (!connected)
+            {
+                connected = true;
+                send("connected");
+            }
             string status = (string)res["status"];
             if (status == "expred" || status == "multi-terminal")
             {
