@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace LiveVideoDownload.model.live.dl
 {
@@ -22,12 +23,18 @@ namespace LiveVideoDownload.model.live.dl
             });
         }
 
+        // 按命令行规则给一个参数加引号：参数中的引号和它前面的反斜杠、结尾的反斜杠都转义
+        private static string quote(string arg)
+        {
+            return "\"" + Regex.Replace(Regex.Replace(arg, "(\\\\*)\"", "$1$1\\\""), "(\\\\+)$", "$1$1") + "\"";
+        }
+
         // 返回 ffplay 的进程号
         public int play(string title, string url)
         {
             try
             {
-                return start("ffplay", "-loglevel error -window_title \"" + title.Replace("\"", "'") + "\" -i \"" + url + "\"", false).Id;
+                return start("ffplay", "-loglevel error -window_title " + quote(title.Replace("\"", "'")) + " -i " + quote(url), false).Id;
             }
             catch (Exception)
             {
@@ -62,7 +69,7 @@ namespace LiveVideoDownload.model.live.dl
                 string codec = copy && filter == "" ? " -c copy" : "";
                 try
                 {
-                    Process process = start("ffmpeg", "-hide_banner -loglevel error -y -i \"" + data.livelink + "\"" + filter + codec + " \"" + path + "\"", true);
+                    Process process = start("ffmpeg", "-hide_banner -loglevel error -y -i " + quote(data.livelink) + filter + codec + " " + quote(path), true);
                     recordings.Add(process);
                     return process;
                 }
