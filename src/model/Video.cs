@@ -48,8 +48,8 @@ namespace LiveVideoDownload.model
             {
                 data.WatchTimer = new System.Timers.Timer(1000);
                 data.WatchTimer.AutoReset = true;
+                data.WatchTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.WatchVideoSaveTimeUp);
             }
-            data.WatchTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.WatchVideoSaveTimeUp);
         }
 
         private int WatchSec { get; set; }
@@ -90,6 +90,12 @@ namespace LiveVideoDownload.model
                             data.process = process;
                             data.fid = process.Id;
                             data.isStopVideoSave = 1;
+                            WatchSec = 0;
+                        }
+                        else
+                        {
+                            //没有录起来，继续倒数重试
+                            data.WatchTimer.Enabled = true;
                             WatchSec = 0;
                         }
                     }
@@ -168,6 +174,10 @@ namespace LiveVideoDownload.model
                     created = DateTime.Now,
                     livelink = device.livelink,
                     livestatus = device.livestatus,
+                    isAutoWatch = data.isAutoWatch,
+                    width = data.width,
+                    height = data.height,
+                    crop = data.crop,
                     status = 2
                 };
             } else
@@ -222,6 +232,8 @@ namespace LiveVideoDownload.model
                 platform_icon = data.platform_icon,
                 isAutoSave = data.isAutoSave,
                 isAutoWatch = data.isAutoWatch,
+                width = data.width,
+                height = data.height,
                 crop = data.crop
             };
             //存储抖音信息
@@ -271,6 +283,7 @@ namespace LiveVideoDownload.model
                 catch (Exception e)
                 {
                     System.Windows.MessageBox.Show("当前目录不可写，无法进行录制操作，建议不要安装到C盘，或者给安装目录给予写入权限\n\n目录位置：" + outputpath, "警告", System.Windows.MessageBoxButton.OK);
+                    data.liverecordstatus = 0;
                     return null;
                 }
             }
@@ -320,7 +333,7 @@ namespace LiveVideoDownload.model
             {
                 data.timer.Stop();
                 data.timer.Enabled = false;
-                data.timer.Interval = 1000000;
+                data.timer.Interval = 1000;
                 data.runtime = "";
                 return;
             }
