@@ -440,7 +440,7 @@ public partial class MainWindow : Window
 	private void CheckUpdate_OnClick(object sender, RoutedEventArgs e)
 	{
 		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
-		if (copv.data != null)
+		if (copv != null && copv.data != null)
 		{
 			double v = double.Parse("v1.52".Replace("v", ""));
 			double dnv = double.Parse(copv.data.version.Replace("v", ""));
