@@ -28,6 +28,10 @@ namespace LiveVideoDownload.view
 
         private async void FrameLoaded(object sender, FrameLoadEndEventArgs e)
         {
+            if (!e.Frame.IsMain)
+            {
+                return;
+            }
             var cookies = await Cef.GetGlobalCookieManager().VisitUrlCookiesAsync(url, true);
             ksHtmlParseDid did = new ksHtmlParseDid
             {

@@ -21,6 +21,10 @@ namespace LiveVideoDownload.view
 
         private async void FrameLoaded(object sender, FrameLoadEndEventArgs e)
         {
+            if (!e.Frame.IsMain)
+            {
+                return;
+            }
             string json = HtmlJson.cut(await e.Frame.GetSourceAsync(), "window.__APOLLO_STATE__=");
             CommandKuaishouWindow?.Invoke(this, new LiveDownloadNetEventArgs("ks", json != null, json));
             Dispatcher.Invoke(Close);
