@@ -66,10 +66,10 @@ public partial class MainWindow : Window
 		initItemCheckTimer();
 		CheckUpdateVersion();
 		initList();
-		initUserCentertPage();
+		initUserCenterPage();
 	}
 
-	private void initUserCentertPage()
+	private void initUserCenterPage()
 	{
 		UserCenterUserContr.CommandFormLiveDownloadNetUserCenterPage += new UserCenterUserControl.CommandFormLiveDownloadNetUserCenterPageHandler(CommandFormLiveDownloadNetPageCommand);
 		UserCenterUserContr.init();
@@ -208,7 +208,7 @@ public partial class MainWindow : Window
 		initItemFilesAndSizeCheckTimer.Elapsed += initItemFilesAndSizeCheckTimerUpdate;
 		initItemFilesAndSizeCheckTimer.Enabled = true;
 		TaskIconCheckTimer = new Timer(5000.0);
-		TaskIconCheckTimer.Elapsed += TaskIConHideMessage;
+		TaskIconCheckTimer.Elapsed += TaskIconHideMessage;
 	}
 
 	private int checkFlagNum { get; set; }
@@ -221,8 +221,7 @@ public partial class MainWindow : Window
 		{
 			if ((datas[i].liverecordstatus != 1 && datas[i].livestatus != 1) || checkFlagNum % 10 == 0)
 			{
-				string platform = datas[i].platform;
-				if (!(platform == "ks"))
+				if (datas[i].platform != "ks")
 				{
 					Video video = new Video(datas[i])
 					{
@@ -368,7 +367,7 @@ public partial class MainWindow : Window
 		paletteHelper.SetTheme(theme);
 	}
 
-	private void TaskIConHideMessage(object sender, ElapsedEventArgs e)
+	private void TaskIconHideMessage(object sender, ElapsedEventArgs e)
 	{
 		MyNotifyIcon.HideBalloonTip();
 		TaskIconCheckTimer.Enabled = false;
@@ -426,7 +425,7 @@ public partial class MainWindow : Window
 		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
 		if (copv != null && copv.data != null)
 		{
-			double v = double.Parse("v1.52".Replace("v", ""));
+			double v = double.Parse(viewModel.AppVersion.Replace("v", ""));
 			double dnv = double.Parse(copv.data.version.Replace("v", ""));
 			viewModel.hasNewVersion = dnv > v;
 			if (viewModel.hasNewVersion)
@@ -442,7 +441,7 @@ public partial class MainWindow : Window
 		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
 		if (copv != null && copv.data != null)
 		{
-			double v = double.Parse("v1.52".Replace("v", ""));
+			double v = double.Parse(viewModel.AppVersion.Replace("v", ""));
 			double dnv = double.Parse(copv.data.version.Replace("v", ""));
 			viewModel.hasNewVersion = dnv > v;
 			if (viewModel.hasNewVersion)
@@ -509,8 +508,7 @@ public partial class MainWindow : Window
 					dataModel.Datas[z].livestatus = dt.data.livestatus;
 				});
 			}
-			int i = z;
-			z = i + 1;
+			z++;
 		}
 	}
 
@@ -639,7 +637,7 @@ public partial class MainWindow : Window
 		Application.Current.Dispatcher.Invoke(delegate
 		{
 			KuaishouWindow window = new KuaishouWindow(url);
-			window.CommandKuaishouWindow += Kuaisho_CommandKuaishouWindow;
+			window.CommandKuaishouWindow += Kuaishou_CommandKuaishouWindow;
 			window.ShowInTaskbar = false;
 			window.WindowStyle = WindowStyle.None;
 			window.Visibility = Visibility.Collapsed;
@@ -650,7 +648,7 @@ public partial class MainWindow : Window
 		});
 	}
 
-	private void Kuaisho_CommandKuaishouWindow(object sender, LiveDownloadNetEventArgs dt)
+	private void Kuaishou_CommandKuaishouWindow(object sender, LiveDownloadNetEventArgs dt)
 	{
 		if ((bool)dt.obj)
 		{
