@@ -7,8 +7,6 @@ using LiveVideoDownload.util;
 using System;
 using System.Net;
 using System.Threading;
-using Console = System.Console;
-using IO = System.IO;
 using Newtonsoft.Json;
 using System.IO;
 using System.Diagnostics;
@@ -133,47 +131,47 @@ namespace LiveVideoDownload.model
         public DataItem ParseLiveRoom(bool isSave = false)
         {
             HttpRequestHelper.cookie = new CookieContainer();
-            DataItem device = null;
+            DataItem liveInfo = null;
             bool isAutoSave = data.isAutoSave;
             if (data.link.IndexOf("douyin") != -1)
             {//抖音
                 DyHtmlParse dyHtmlParse = new DyHtmlParse(data);
                 dyHtmlParse.CommandGetNetData += new DyHtmlParse.CommandGetNetDouyingDataHandler(GetNetData);
-                device = dyHtmlParse.parse();
+                liveInfo = dyHtmlParse.parse();
             }
             else if (data.link.IndexOf("kuaishou") != -1)
             {//快手
                 KsHtmlParse ksHtmlParse = new KsHtmlParse(data);
                 ksHtmlParse.CommandGetNetData += new KsHtmlParse.CommandGetNetDataHandler(GetNetData);
-                device = ksHtmlParse.parse();
+                liveInfo = ksHtmlParse.parse();
             }else if(data.link.IndexOf("huya") != -1)
             {//虎牙
                 HyHtmlParse hyHtmlParse = new HyHtmlParse(data);
                 hyHtmlParse.CommandGetNetData += new HyHtmlParse.CommandGetNetHyDataHandler(GetNetData);
-                device = hyHtmlParse.parse();
+                liveInfo = hyHtmlParse.parse();
             } else if (data.link.IndexOf("huajiao.com") != -1)
             {//花椒
                 HjHtmlParse hjHtmlParse = new HjHtmlParse(data);
                 hjHtmlParse.CommandGetNetData += new HjHtmlParse.CommandGetNetHuJiaoDataHandler(GetNetData);
-                device = hjHtmlParse.parse();
+                liveInfo = hjHtmlParse.parse();
             }
-            if(device != null && device.id != null)
+            if(liveInfo != null && liveInfo.id != null)
             {
                 //更换到真实ID
                 data = new DataItem
                 {
-                    platform = device.platform,
-                    platform_icon = device.platform_icon,
-                    id = device.id,
-                    name = device.name,
-                    img = device.img,
-                    avater = device.avater,
+                    platform = liveInfo.platform,
+                    platform_icon = liveInfo.platform_icon,
+                    id = liveInfo.id,
+                    name = liveInfo.name,
+                    img = liveInfo.img,
+                    avater = liveInfo.avater,
                     link = data.link,
-                    title = device.title,
-                    onlineusers = device.onlineusers,
+                    title = liveInfo.title,
+                    onlineusers = liveInfo.onlineusers,
                     created = DateTime.Now,
-                    livelink = device.livelink,
-                    livestatus = device.livestatus,
+                    livelink = liveInfo.livelink,
+                    livestatus = liveInfo.livestatus,
                     isAutoWatch = data.isAutoWatch,
                     width = data.width,
                     height = data.height,
@@ -301,7 +299,7 @@ namespace LiveVideoDownload.model
         {
             try
             {
-                Process process = Process.GetProcessById(fid);
+                Process.GetProcessById(fid);
                 return true;
             }
             catch (Exception e)
