@@ -119,14 +119,14 @@ namespace LiveVideoDownload.model
             int ProcessCount = 0;
             try
             {
-                string dowload = AppDomain.CurrentDomain.BaseDirectory;
+                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 Process[] ffmpeg_pro = Process.GetProcessesByName("ffmpeg");
                 if (ffmpeg_pro != null && ffmpeg_pro.Length > 0)
                 {
                     for (int j = 0; j < ffmpeg_pro.Length; j++)
                     {
                         string modulePath = ffmpeg_pro[j].MainModule.FileName;
-                        if (dowload.Contains(modulePath) || modulePath.Contains(dowload))
+                        if (baseDirectory.Contains(modulePath) || modulePath.Contains(baseDirectory))
                         {
                             ProcessCount = ProcessCount + 1;
                         }
