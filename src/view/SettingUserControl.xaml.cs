@@ -160,14 +160,14 @@ namespace LiveVideoDownload.view
         public static ICommand SelectPathCommand { get; set; } = new AnotherCommandImplementation();
         private void RunSelectPath(object name)
         {
-            var ttp = name.ToString();
+            var kind = name.ToString();
             var dialog = new System.Windows.Forms.FolderBrowserDialog();
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                if(ttp == "ffmpeg")
+                if(kind == "ffmpeg")
                 {
                     ffmpeg_path = dialog.SelectedPath;
-                } else if(ttp == "data")
+                } else if(kind == "data")
                 {
                     data_path = dialog.SelectedPath;
                 }
@@ -188,7 +188,7 @@ namespace LiveVideoDownload.view
             Setting.WriteConfig("data", data_path);//当前路径
             Setting.WriteConfig("ffmpeg", ffmpeg_path);
             //移动之前的数据到当前
-            removeData(data, data_path);
+            moveData(data, data_path);
             CommandFormSettingUserControl(null, new LiveDownloadNetEventArgs("setting", this, null));
         }
         public static ICommand UnsetPathCommand { get; set; } = new AnotherCommandImplementation();
@@ -199,10 +199,10 @@ namespace LiveVideoDownload.view
             data_path = Setting.getConfig("data").ToString();
             ffmpeg_path = Setting.getConfig("ffmpeg").ToString();
             //移动之前的数据到当前
-            removeData(data, data_path);
+            moveData(data, data_path);
             CommandFormSettingUserControl(null, new LiveDownloadNetEventArgs("setting", this, null));
         }
-        private void removeData(string SourceDir, string targetDir)
+        private void moveData(string SourceDir, string targetDir)
         {
             if(SourceDir != targetDir)
             {
