@@ -87,38 +87,38 @@ namespace LiveVideoDownload.model.live
                 netUserControlModel.Status = 0;
                 netUserControlModel.Message = message;
 
-                StackPanel MessageBox = new StackPanel();
-                MessageBox.HorizontalAlignment = HorizontalAlignment.Center;
-                MessageBox.VerticalAlignment = VerticalAlignment.Center;
-                MessageBox.Height = 300;
-                MessageBox.Margin = new Thickness(0, 80, 0, 0);
+                StackPanel messagePanel = new StackPanel();
+                messagePanel.HorizontalAlignment = HorizontalAlignment.Center;
+                messagePanel.VerticalAlignment = VerticalAlignment.Center;
+                messagePanel.Height = 300;
+                messagePanel.Margin = new Thickness(0, 80, 0, 0);
 
                 TextBlock titleNode = new TextBlock();
                 titleNode.Text = "出错";
                 titleNode.FontSize = 22;
                 titleNode.HorizontalAlignment = HorizontalAlignment.Center;
                 
-                MessageBox.Children.Add(titleNode);
+                messagePanel.Children.Add(titleNode);
                 TextBlock messageNode = new TextBlock();
                 messageNode.Text = message;
                 messageNode.FontSize = 18;
-                MessageBox.Children.Add(messageNode);
+                messagePanel.Children.Add(messageNode);
 
                 Image msimage = new Image();
                 msimage.Margin = new Thickness(0, 20, 0, 0);
                 msimage.Source = new BitmapImage(new Uri(@"pack://application:,,,/res/qr.png"));
                 msimage.Height = 90;
                 msimage.Width = 90;
-                MessageBox.Children.Add(msimage);
+                messagePanel.Children.Add(msimage);
 
                 TextBlock qrMessage = new TextBlock();
                 qrMessage.Text = "扫码添加客服微信";
                 qrMessage.FontSize = 16;
                 qrMessage.HorizontalAlignment = HorizontalAlignment.Center;
-                MessageBox.Children.Add(qrMessage);
+                messagePanel.Children.Add(qrMessage);
 
                 this.NetUserControlMain.Children.Clear();
-                this.NetUserControlMain.Children.Add(MessageBox);
+                this.NetUserControlMain.Children.Add(messagePanel);
             }
             );
         }
