@@ -422,12 +422,12 @@ public partial class MainWindow : Window
 
 	private void CheckUpdateVersion()
 	{
-		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
-		if (copv != null && copv.data != null)
+		CheckVersionModel versionModel = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
+		if (versionModel != null && versionModel.data != null)
 		{
-			double v = double.Parse(viewModel.AppVersion.Replace("v", ""));
-			double dnv = double.Parse(copv.data.version.Replace("v", ""));
-			viewModel.hasNewVersion = dnv > v;
+			double currentVersion = double.Parse(viewModel.AppVersion.Replace("v", ""));
+			double latestVersion = double.Parse(versionModel.data.version.Replace("v", ""));
+			viewModel.hasNewVersion = latestVersion > currentVersion;
 			if (viewModel.hasNewVersion)
 			{
 				MyNotifyIcon.ShowBalloonTip("更新通知", "产品存在新版本，请点击检查更新进行升级 ", BalloonIcon.Info);
@@ -438,19 +438,19 @@ public partial class MainWindow : Window
 
 	private void CheckUpdate_OnClick(object sender, RoutedEventArgs e)
 	{
-		CheckVersionModel copv = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
-		if (copv != null && copv.data != null)
+		CheckVersionModel versionModel = JsonConvert.DeserializeObject<CheckVersionModel>(HttpRequestHelper.HttpGet(Setting.getConfig("api") + "/live/version", ""));
+		if (versionModel != null && versionModel.data != null)
 		{
-			double v = double.Parse(viewModel.AppVersion.Replace("v", ""));
-			double dnv = double.Parse(copv.data.version.Replace("v", ""));
-			viewModel.hasNewVersion = dnv > v;
+			double currentVersion = double.Parse(viewModel.AppVersion.Replace("v", ""));
+			double latestVersion = double.Parse(versionModel.data.version.Replace("v", ""));
+			viewModel.hasNewVersion = latestVersion > currentVersion;
 			if (viewModel.hasNewVersion)
 			{
 				if (MessageBox.Show("有新版本可以下载，是否下载？", "提示", MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.No, MessageBoxOptions.ServiceNotification) == MessageBoxResult.No)
 				{
 					return;
 				}
-				if (Uri.TryCreate(copv.data.link, UriKind.Absolute, out Uri linkUri) && (linkUri.Scheme == Uri.UriSchemeHttps || linkUri.Scheme == Uri.UriSchemeHttp))
+				if (Uri.TryCreate(versionModel.data.link, UriKind.Absolute, out Uri linkUri) && (linkUri.Scheme == Uri.UriSchemeHttps || linkUri.Scheme == Uri.UriSchemeHttp))
 				{
 					Process.Start(linkUri.AbsoluteUri);
 				}
